@@ -85,7 +85,7 @@ namespace CommMdl_Service_Library
                 if (p.ProcessName.ToLower().Equals("setup") ||
                     p.ProcessName.ToLower().Equals("commmdl_setup"))                
                 {
-                    int lastindex = p.MainModule.FileName.LastIndexOf('\\');
+                    int lastindex = p.MainModule.FileName.LastIndexOf(Path.DirectorySeparatorChar);
                     commmdlFolder = p.MainModule.FileName.Substring(0, lastindex);
                 }
             }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -40,12 +41,24 @@ namespace CommMdl_Service_Library.Tests
             get { return In("host/InstallUtil.exe.config"); }
         }
 
+        string setup;
+
+        /// <summary>From now on InstallUtil is started by the setup stand-in in the media folder.</summary>
+        public void SetupMedia()
+        {
+            Directory.CreateDirectory(In("media"));
+            setup = In("media/setup");
+            File.Copy(Built + "setup", setup);
+        }
+
         /// <summary>Runs InstallUtil with these options and the library, and waits for it.</summary>
         public void InstallUtil(params string[] options)
         {
-            ProcessStartInfo start = new ProcessStartInfo("mono", string.Join(" ",
-                new[] { In("host/InstallUtil.exe") }.Concat(options).Concat(new[] { In("host/CommMdl_Service_Library.dll") })
-                    .Select(arg => "\"" + arg + "\"")));
+            IEnumerable<string> command = new[] { "mono", In("host/InstallUtil.exe") }.Concat(options)
+                .Concat(new[] { In("host/CommMdl_Service_Library.dll") });
+            if (setup != null) command = new[] { setup }.Concat(command);
+            ProcessStartInfo start = new ProcessStartInfo(command.First(),
+                string.Join(" ", command.Skip(1).Select(arg => "\"" + arg + "\"")));
             start.UseShellExecute = false;
             start.RedirectStandardError = true;
             start.EnvironmentVariables["MONO_IOMAP"] = "all";

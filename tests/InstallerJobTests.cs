@@ -40,5 +40,50 @@ namespace CommMdl_Service_Library.Tests
                 Assert.True(File.Exists(service));
             }
         }
+
+        static string Startup(InstallHost host)
+        {
+            return host.In("allusers/Microsoft/Windows/Start Menu/Programs/Startup/CommMdl_Watch.lnk");
+        }
+
+        [Fact]
+        public void InstallFromSetup_CopiesWatchdogWithShortcutAndIni_Uninstall_DeletesShortcut()
+        {
+            using (InstallHost host = new InstallHost())
+            {
+                string target = host.In("target");
+                host.SetupMedia();
+                File.WriteAllText(host.In("media/CommMdl_Watch.exe"), "watchdog");
+                File.WriteAllText(host.In("media/WatchApl.ini"), "[UserSettingInfo]\r\nServiceName=old\r\nInterval=5\r\n[Other]\r\nKey=1\r\n");
+                host.InstallUtil("/targetdir=" + target, "/servicename=CommMdl", "/servicedisplayname=CommMdl Display",
+                    "/username=svcuser", "/password=");
+
+                Assert.Equal("watchdog", File.ReadAllText(host.In("target/CommMdl_Watch.exe")));
+                Assert.Equal(new[] { "[UserSettingInfo]", "ServiceName=CommMdl", "Interval=5", "[Other]", "Key=1" },
+                    File.ReadAllLines(host.In("target/WatchApl.ini")));
+                Assert.Equal(new[] { "Arguments=CommMdl", "Description=CommMdl_Watch Shortcut",
+                    "TargetPath=" + target + "\\CommMdl_Watch.exe", "WorkingDirectory=" + target + "\\", "WindowStyle=1" },
+                    File.ReadAllLines(Startup(host)));
+
+                host.InstallUtil("/u");
+                Assert.False(File.Exists(Startup(host)));
+            }
+        }
+
+        [Fact]
+        public void InstallFromSetup_WithoutBothWatchdogFiles_CopiesNothingButRegistersService()
+        {
+            using (InstallHost host = new InstallHost())
+            {
+                host.SetupMedia();
+                File.WriteAllText(host.In("media/WatchApl.ini"), "[UserSettingInfo]\r\n");
+                host.InstallUtil("/targetdir=" + host.In("target"), "/servicename=CommMdl", "/servicedisplayname=CommMdl Display",
+                    "/username=svcuser", "/password=");
+
+                Assert.True(InstallHost.WaitFor(() => File.Exists(host.In("services/CommMdl"))));
+                Assert.False(File.Exists(host.In("target/WatchApl.ini")));
+                Assert.False(File.Exists(Startup(host)));
+            }
+        }
     }
 }
