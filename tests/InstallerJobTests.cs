@@ -64,9 +64,11 @@ namespace CommMdl_Service_Library.Tests
                 Assert.Equal(new[] { "Arguments=CommMdl", "Description=CommMdl_Watch Shortcut",
                     "TargetPath=" + target + "\\CommMdl_Watch.exe", "WorkingDirectory=" + target + "\\", "WindowStyle=1" },
                     File.ReadAllLines(Startup(host)));
+                Assert.True(InstallHost.WaitFor(() => File.Exists(host.In("services/CommMdl"))));
 
                 host.InstallUtil("/u");
                 Assert.False(File.Exists(Startup(host)));
+                Assert.True(InstallHost.WaitFor(() => !File.Exists(host.In("services/CommMdl"))));
             }
         }
 
