@@ -26,7 +26,7 @@ static int run(int argc, char **argv)
 
     if (argc < 3 || (strcasecmp(argv[0], "net") != 0 && strcasecmp(argv[0], "sc") != 0))
     {
-        printf("'%s' is not a command here\n", argc ? argv[0] : "");
+        printf("'%s' is not a command here\n", argv[0]);
         return 1;
     }
     snprintf(path, sizeof path, "%s/%s", db, argv[2]);

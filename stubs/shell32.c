@@ -16,7 +16,6 @@ int SHGetFolderPath(void *owner, int folder, void *token, unsigned flags, char *
     const char *root = getenv("ALLUSERSPROFILE");
     char *p;
 
-    path[0] = 0;
     if (folder != CSIDL_COMMON_STARTUP || root == NULL || snprintf(path, MAX_PATH,
             "%s/Microsoft/Windows/Start Menu/Programs/Startup", root) >= MAX_PATH)
     {
