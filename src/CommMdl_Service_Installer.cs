@@ -128,12 +128,14 @@ namespace CommMdl_Service_Library
             string szTemplateCMD;
             // The commands are joined with "&", so each runs even if the previous one fails. That
             // lets create run on a first install, when there is nothing to stop or delete. sc
-            // needs the space after each "name=".
+            // needs the space after each "name=". The exit code is that of sc create.
             szTemplateCMD = "net stop \"{0}\" & sc delete \"{0}\" & sc create \"{0}\" binpath= \"{1}\" displayname= \"{2}\" obj= \"{3}\" password= \"{4}\" start= auto";
 
             string szCommand;
             szCommand = string.Format(szTemplateCMD, StripQuote(svcName), StripQuote(targetdirFile), StripQuote(svcDisplayName), StripQuote(svcUserID), StripQuote(svcUserPassword));
-            GlobalFunc.ExcuteCmd(szCommand);
+            int exitCode = GlobalFunc.ExcuteCmd(szCommand);
+            if (exitCode != 0)
+                throw new InstallException("The service could not be registered: cmd.exe exited with " + exitCode);
 
             //로그 폴더 만들기
             string targetLogFolder = targetdir + "LOG\\";

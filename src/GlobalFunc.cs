@@ -112,7 +112,7 @@ namespace CommMdl_Service_Library
                     csidl = SpecialFolderCSIDL.CSIDL_COMMON_APPDATA;
                     break;
                 case Environment.SpecialFolder.CommonProgramFiles:
-                    csidl = SpecialFolderCSIDL.CSIDL_COMMON_PROGRAMS;
+                    csidl = SpecialFolderCSIDL.CSIDL_PROGRAM_FILES_COMMON;
                     break;
                 case Environment.SpecialFolder.Cookies:
                     csidl = SpecialFolderCSIDL.CSIDL_COOKIES;
@@ -219,10 +219,10 @@ namespace CommMdl_Service_Library
             shortcut.Save();
         }
 
-        public static void ExcuteCmd(String cmd)
+        public static int ExcuteCmd(String cmd)
         {
-            // An empty command does nothing; a null command throws.
-            if (cmd.Length <= 0) return;
+            // An empty command does nothing and succeeds; a null command throws.
+            if (cmd.Length <= 0) return 0;
 
             Process p = new Process();
             p.StartInfo.FileName = "cmd.exe"; //(2) 명령어를 보낼 cmd.exe 를 실행한다. 
@@ -234,9 +234,16 @@ namespace CommMdl_Service_Library
             // No window appears because UseShellExecute is false and CreateNoWindow is true.
             p.Start();
             p.StandardInput.WriteLine(cmd); //(9) cmd창에 명령을 보낸다. 
-            // The command is written and the process handle is released at once, without waiting
-            // for cmd.exe to finish and without reading the redirected output or error.
+            // Closing the input ends cmd.exe after the command. Its output and error are read to
+            // the end, so that a full pipe never blocks it, and its exit code, the last command's,
+            // is returned once it has finished.
+            p.StandardInput.Close();
+            p.StandardError.ReadToEndAsync();
+            p.StandardOutput.ReadToEnd();
+            p.WaitForExit();
+            int exitCode = p.ExitCode;
             p.Close();
+            return exitCode;
         }
 
         public static String GetPathStr(String str)

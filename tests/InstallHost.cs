@@ -4,7 +4,6 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Threading;
 using Xunit;
 
 // The jobs run in child processes that share the machine's process list, so one test at a time.
@@ -72,13 +71,6 @@ namespace CommMdl_Service_Library.Tests
                 Assert.True(process.WaitForExit(60000), "InstallUtil did not finish");
                 Assert.True(process.ExitCode == 0, errors);
             }
-        }
-
-        /// <summary>The sc stand-in runs on after the handler returns: waits for its result.</summary>
-        public static bool WaitFor(Func<bool> done)
-        {
-            for (int i = 0; i < 200 && !done(); i++) Thread.Sleep(100);
-            return done();
         }
 
         public void Dispose()

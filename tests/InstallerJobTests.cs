@@ -23,7 +23,6 @@ namespace CommMdl_Service_Library.Tests
                 host.InstallUtil("/targetdir=" + target, "/servicename=CommMdl Service", "/servicedisplayname=CommMdl Display",
                     "/username=svcuser", "/password=");
 
-                Assert.True(InstallHost.WaitFor(() => File.Exists(service) && File.ReadAllText(service).Contains("start=")));
                 Assert.Equal(new[] { "binpath=" + target + "\\CommMdl_Service.exe", "displayname=CommMdl Display",
                     "obj=svcuser", "password=1", "start=auto" }, File.ReadAllLines(service));
                 Assert.True(Directory.Exists(host.In("target/LOG")));
@@ -32,11 +31,11 @@ namespace CommMdl_Service_Library.Tests
                 string second = host.In("services/CommMdl Second");
                 host.InstallUtil("/targetdir=" + target, "/servicename=CommMdl Second", "/servicedisplayname=CommMdl Display",
                     "/username=svcuser", "/password=secret");
-                Assert.True(InstallHost.WaitFor(() => File.Exists(second)));
+                Assert.True(File.Exists(second));
                 Assert.Equal(new[] { "CommMdl Second" }, SavedServiceNames(host));
 
                 host.InstallUtil("/u");
-                Assert.True(InstallHost.WaitFor(() => !File.Exists(second)));
+                Assert.False(File.Exists(second));
                 Assert.True(File.Exists(service));
             }
         }
@@ -64,11 +63,11 @@ namespace CommMdl_Service_Library.Tests
                 Assert.Equal(new[] { "Arguments=CommMdl", "Description=CommMdl_Watch Shortcut",
                     "TargetPath=" + target + "\\CommMdl_Watch.exe", "WorkingDirectory=" + target + "\\", "WindowStyle=1" },
                     File.ReadAllLines(Startup(host)));
-                Assert.True(InstallHost.WaitFor(() => File.Exists(host.In("services/CommMdl"))));
+                Assert.True(File.Exists(host.In("services/CommMdl")));
 
                 host.InstallUtil("/u");
                 Assert.False(File.Exists(Startup(host)));
-                Assert.True(InstallHost.WaitFor(() => !File.Exists(host.In("services/CommMdl"))));
+                Assert.False(File.Exists(host.In("services/CommMdl")));
             }
         }
 
@@ -82,7 +81,7 @@ namespace CommMdl_Service_Library.Tests
                 host.InstallUtil("/targetdir=" + host.In("target"), "/servicename=CommMdl", "/servicedisplayname=CommMdl Display",
                     "/username=svcuser", "/password=");
 
-                Assert.True(InstallHost.WaitFor(() => File.Exists(host.In("services/CommMdl"))));
+                Assert.True(File.Exists(host.In("services/CommMdl")));
                 Assert.False(File.Exists(host.In("target/WatchApl.ini")));
                 Assert.False(File.Exists(Startup(host)));
             }
