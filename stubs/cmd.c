@@ -1,11 +1,9 @@
 /* Stand-in for Windows' cmd.exe with the net and sc commands of the Service Control Manager.
  * It reads command lines from standard input and runs each "&"-joined command in turn, whatever the
- * one before it did; quotes group a word and are dropped. Its output may go to a pipe that is
- * already closed, so it ignores SIGPIPE. The service database is the folder named by SC_SERVICE_DB
- * (made where it is missing): one file a service, named after it, with a "key=value" line for each
- * "key= value" given to sc create. */
+ * one before it did; quotes group a word and are dropped. It exits with the last command's status.
+ * The service database is the folder named by SC_SERVICE_DB (made where it is missing): one file a
+ * service, named after it, with a "key=value" line for each "key= value" given to sc create. */
 #include <fcntl.h>
-#include <signal.h>
 #include <stdio.h>
 #include <stdlib.h>
 #include <string.h>
@@ -73,7 +71,6 @@ int main(void)
     char line[MAX_LINE], words[MAX_LINE], *argv[MAX_WORDS], *p, *o;
     int argc, word, quoted, status = 0;
 
-    signal(SIGPIPE, SIG_IGN);
     db = getenv("SC_SERVICE_DB");
     if (db == NULL)
     {
