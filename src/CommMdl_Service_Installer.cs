@@ -120,7 +120,7 @@ namespace CommMdl_Service_Library
 
                 // This must follow the copy, so the name goes into the copied INI and is not
                 // overwritten by it.
-                long result = WritePrivateProfileString("UserSettingInfo", "ServiceName",
+                WritePrivateProfileString("UserSettingInfo", "ServiceName",
                                                 svcName, targetWatchIniFile);
             }
 
